@@ -1,0 +1,20 @@
+namespace SharpSetup.Prerequisites.Base
+{
+    public interface IPrerequisite
+    {
+        string Id
+        {
+            get;
+        }
+
+        string Name
+        {
+            get;
+        }
+
+        PrerequisiteStatus Status
+        {
+            get;
+        }
+    }
+}

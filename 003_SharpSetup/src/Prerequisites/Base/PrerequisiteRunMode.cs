@@ -1,0 +1,16 @@
+namespace SharpSetup.Prerequisites.Base
+{
+    public enum PrerequisiteRunMode
+    {
+        Configure,
+        Build,
+        Install,
+        Extract
+    }
+
+    public enum ProviderType
+    {
+        Retrieve,
+        Store
+    }
+}

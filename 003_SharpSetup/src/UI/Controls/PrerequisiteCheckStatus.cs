@@ -1,0 +1,11 @@
+namespace SharpSetup.UI.Controls
+{
+	public enum PrerequisiteCheckStatus
+	{
+		Unknown,
+		InProgress,
+		Ok,
+		Warning,
+		Error
+	}
+}
