@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.Xml.Serialization;
 using System.Threading;
 using SharpSetup.Base;
-using SharpSetup.UI.Base;
 
 namespace DokanPrerequisite
 {
@@ -50,7 +49,7 @@ namespace DokanPrerequisite
 
 		public override void Install()
 		{
-			if (Status.Type == PrerequisiteStatusType.NotInstalled)
+			if (Status.Type == PrerequisiteStatusType.WillBeInstalled)
 			{
 				string path =PrepareFiles(true);
 
@@ -109,7 +108,7 @@ namespace DokanPrerequisite
                 if (!exists)
                 {
                     PrerequisiteStatus st = new PrerequisiteStatus();
-                    st.Type = PrerequisiteStatusType.NotInstalled;
+                    st.Type = PrerequisiteStatusType.WillBeInstalled;
                     st.Description = "Dokan 0.6.0 Library could not be found and will be installed.";
                     return st;
                 }
@@ -117,7 +116,7 @@ namespace DokanPrerequisite
                     if (!compatible)
                     {
                         PrerequisiteStatus st = new PrerequisiteStatus();
-                        st.Type = PrerequisiteStatusType.UpgradeNeeded;
+                        st.Type = PrerequisiteStatusType.CannotBeInstalled;
                         st.Description = "Incompatible version of Dokan Library is already installed.\nPlease unistall it manualy and restart the setup";
                         return st;
                     }
@@ -125,7 +124,7 @@ namespace DokanPrerequisite
                 {
       				PrerequisiteStatus st = new PrerequisiteStatus();
 
-                    st.Type = PrerequisiteStatusType.Installed;
+                    st.Type = PrerequisiteStatusType.AlreadyInstalled;
                     st.Description = "Dokan 0.6.0 Library is already installed.";
                     return st;
                 }

@@ -123,8 +123,8 @@ namespace SharpSetup.Prerequisites.Standard
             this.productNames.Add("dotnet40full", ".NET Framework 4.0 Full Profile");
             this.productNames.Add("dotnet40client", ".NET Framework 4.0 Client Profile");
 
-            // These are the places the file may come from: the download URL, the bare id, and the
-            // id under %internal%. The store entry copies a found file into %internal%.
+            // These are the places the file may come from: the download URL, the file name, and the
+            // file name under %internal%. The store entry copies a found file into %internal%.
             this.configuration.Context.SuggestedLocations.Add(new SuggestedFileLocation()
             {
                 LogicalFilename = this.getFileId(),
@@ -137,14 +137,14 @@ namespace SharpSetup.Prerequisites.Standard
                 LogicalFilename = this.getFileId(),
                 ProviderType = ProviderType.Retrieve,
                 ProviderName = "local",
-                Location = this.getId()
+                Location = this.getFileId()
             });
             this.configuration.Context.SuggestedLocations.Add(new SuggestedFileLocation()
             {
                 LogicalFilename = this.getFileId(),
                 ProviderType = ProviderType.Retrieve,
                 ProviderName = "local",
-                Location = Path.Combine("%internal%", this.getId())
+                Location = Path.Combine("%internal%", this.getFileId())
             });
             this.configuration.Context.SuggestedLocations.Add(new SuggestedFileLocation()
             {
@@ -386,9 +386,10 @@ namespace SharpSetup.Prerequisites.Standard
                 this.PrepareArch(false);
 
                 this.configuration.Xml.Save(Path.Combine(this.configuration.Context.ArchiveDirectory, this.configuration.Name + ".sspf"));
-                // File.Copy throws if the assembly copy already exists in the archive folder.
+                // The assembly replaces a copy that another prerequisite of it already put into the
+                // archive folder.
                 System.IO.File.Copy(Assembly.GetExecutingAssembly().Location, Path.Combine(
-                    this.configuration.Context.ArchiveDirectory, Path.GetFileName(Assembly.GetExecutingAssembly().Location)));
+                    this.configuration.Context.ArchiveDirectory, Path.GetFileName(Assembly.GetExecutingAssembly().Location)), true);
             }
             finally
             {

@@ -55,10 +55,10 @@ namespace SharpSetup.Prerequisites.Standard
 		public override void Prepare()
 		{
 			// The configuration and this assembly are written into the archive directory so the
-			// check can run from the packaged setup. File.Copy throws when the target file already
-			// exists.
+			// check can run from the packaged setup. The assembly replaces a copy that another
+			// prerequisite of it already put there.
 			configuration.Xml.Save(System.IO.Path.Combine(configuration.Context.ArchiveDirectory, configuration.Name + ".sspf"));
-			File.Copy(System.Reflection.Assembly.GetExecutingAssembly().Location, System.IO.Path.Combine(configuration.Context.ArchiveDirectory, System.IO.Path.GetFileName(System.Reflection.Assembly.GetExecutingAssembly().Location)));
+			File.Copy(System.Reflection.Assembly.GetExecutingAssembly().Location, System.IO.Path.Combine(configuration.Context.ArchiveDirectory, System.IO.Path.GetFileName(System.Reflection.Assembly.GetExecutingAssembly().Location)), true);
 		}
 		
 		/// <summary>
@@ -240,17 +240,17 @@ namespace SharpSetup.Prerequisites.Standard
 				if (!string.IsNullOrEmpty(s)) {
 					// When a type or architecture check fails, the message names the lowest listed
 					// version, whatever the running release is.
-					return new PrerequisiteStatus() { Type = PrerequisiteStatusType.Absent, Description = s + getTranslation("Absent", getLowestVersion()) };
+					return new PrerequisiteStatus() { Type = PrerequisiteStatusType.CannotBeInstalled, Description = s + getTranslation("Absent", getLowestVersion()) };
 				}
 				
-				// A null result means Present, and getTranslation then returns the Present text
+				// A null result means AlreadyInstalled, and getTranslation then returns the Present text
 				// unformatted.
 				VersionSpecification v = getRequiredVersion();
 				if (v == null) {
-					return new PrerequisiteStatus() { Type = PrerequisiteStatusType.Present, Description = getTranslation("Present", v) };
+					return new PrerequisiteStatus() { Type = PrerequisiteStatusType.AlreadyInstalled, Description = getTranslation("Present", v) };
 				}
 					
-				return new PrerequisiteStatus() { Type = PrerequisiteStatusType.Absent, Description = getTranslation("Absent", v ) };
+				return new PrerequisiteStatus() { Type = PrerequisiteStatusType.CannotBeInstalled, Description = getTranslation("Absent", v ) };
 			}
 		}
 		
