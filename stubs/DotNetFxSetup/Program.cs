@@ -45,6 +45,8 @@ namespace DotNetFxSetup
                     if (block != null)
                         write(block, field == DownloadProgress ? DownloadFinished : InstallFinished, 1);
                 }
+                // The host polls the block; a finished setup takes a moment to close.
+                Thread.Sleep(300);
             }
 
             if (exitCode == 0 || exitCode == 3010)
