@@ -156,6 +156,23 @@ namespace SharpSetup.Tests
             Registry.SetValue(@"HKEY_LOCAL_MACHINE\" + ndp + version, name, value);
         }
 
+        public static readonly string Dokanctl = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), @"Dokan\DokanLibrary\dokanctl.exe");
+
+        /// <summary>
+        /// The paths of dokanctl.exe: as written, and with '\' as folder separators (see the stand-in).
+        /// </summary>
+        public static string[] DokanctlPaths()
+        {
+            return new[] { Dokanctl, Dokanctl.Replace('\\', Path.DirectorySeparatorChar) };
+        }
+
+        public static void RemoveDokan()
+        {
+            foreach (string path in DokanctlPaths())
+                if (File.Exists(path))
+                    File.Delete(path);
+        }
+
         public static void ClearNdp()
         {
             Registry.LocalMachine.DeleteSubKeyTree(ndp, false);
