@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Xml.Serialization;
 
 namespace SharpSetup.Prerequisites.Base
 {
@@ -59,7 +58,6 @@ namespace SharpSetup.Prerequisites.Base
         /// <summary>
         /// Default texts by key; a new dictionary on each call, so derived classes add theirs.
         /// </summary>
-        [XmlIgnore]
         public virtual IDictionary<string, string> TranslatableStrings
         {
             get { return new Dictionary<string, string>(); }
