@@ -63,22 +63,22 @@ namespace SharpSetup.Example
             root.SetAttribute("id", prerequisite.Id);
             var serialized = new StringWriter();
             new XmlSerializer(prerequisite.GetType()).Serialize(serialized, prerequisite);
-            var files = new XmlDocument();
-            files.LoadXml(serialized.ToString());
-            root.AppendChild(doc.ImportNode(files.DocumentElement, true));
+            var fragment = new XmlDocument();
+            fragment.LoadXml(serialized.ToString());
+            root.AppendChild(doc.ImportNode(fragment.DocumentElement, true));
             prerequisite.Initialize(new PrerequisiteConfiguration(prerequisite, name, doc, PrerequisiteRunMode.Build,
                 new RuntimeContext() { ArchiveDirectory = archive }));
 
-            files.LoadXml(prerequisite.DefaultFileConfiguration);
-            foreach (XmlElement file in files.GetElementsByTagName("file", Namespace))
+            fragment.LoadXml(prerequisite.DefaultFileConfiguration);
+            foreach (XmlElement file in fragment.GetElementsByTagName("file", Namespace))
                 foreach (XmlElement provider in file.GetElementsByTagName("provider", Namespace))
                     if (provider.GetAttribute("name") == "download")
                     {
-                        XmlElement location = files.CreateElement("location", Namespace);
+                        XmlElement location = fragment.CreateElement("location", Namespace);
                         location.SetAttribute("path", mirror.TrimEnd('/') + "/" + file.GetAttribute("name"));
                         provider.AppendChild(location);
                     }
-            root.AppendChild(doc.ImportNode(files.DocumentElement, true));
+            root.AppendChild(doc.ImportNode(fragment.DocumentElement, true));
         }
 
         /// <summary>
