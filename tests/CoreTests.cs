@@ -27,10 +27,6 @@ namespace SharpSetup.Tests
         {
             var windows = new WindowsPrerequisite();
             windows.Versions.Add(new VersionSpecification() { Release = WindowsRelease.WindowsXP });
-            Program.Configure(windows, "windows", null, "");
-            PrerequisiteManager.Instance.Prerequisites.Clear();
-            PrerequisiteManager.Instance.Prerequisites.Add(windows);
-
             var list = new PrerequisiteList() { Dock = DockStyle.Fill };
             list.CheckItems.Add(new PrerequisiteCheckItem() { Id = "space", Title = "Disk space" });
             list.Check += (sender, e) =>
@@ -38,6 +34,28 @@ namespace SharpSetup.Tests
                 e.Status = e.Id == "space" ? PrerequisiteCheckStatus.Warning : PrerequisiteCheckStatus.Error;
                 e.Message = "low";
             };
+            Assert.Equal(new[] { "Disk space|low|Warning", "Windows version|Required version of Windows has been found.|OK" }, check(list, windows));
+            Assert.Equal(PrerequisiteCheckStatus.Warning, list.Status);
+        }
+
+        [Fact]
+        public void PrerequisiteListShowsAStatusThatThrowsAsAnError()
+        {
+            var list = new PrerequisiteList() { Dock = DockStyle.Fill };
+            // With no versions listed the status getter throws.
+            Assert.Equal(new[] { "Windows version|No version specification|Error" }, check(list, new WindowsPrerequisite()));
+            Assert.Equal(PrerequisiteCheckStatus.Error, list.Status);
+        }
+
+        /// <summary>
+        /// Runs the list's checks in a window, with the prerequisite registered, and returns its rows
+        /// as title|message|result.
+        /// </summary>
+        static List<string> check(PrerequisiteList list, WindowsPrerequisite windows)
+        {
+            Program.Configure(windows, "windows", null, "");
+            PrerequisiteManager.Instance.Prerequisites.Clear();
+            PrerequisiteManager.Instance.Prerequisites.Add(windows);
             var form = new Form();
             form.Controls.Add(list);
             var seen = new List<string>();
@@ -50,11 +68,18 @@ namespace SharpSetup.Tests
                 form.Close();
             };
             form.Shown += (sender, e) => list.Start();
-            Application.Run(form);
-
-            Assert.Equal(new[] { "Disk space|low|Warning", "Windows version|Required version of Windows has been found.|OK" }, seen);
-            Assert.Equal(PrerequisiteCheckStatus.Warning, list.Status);
-            PrerequisiteManager.Instance.Prerequisites.Clear();
+            // The grid is touched from the window's thread only.
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                Application.Run(form);
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
+                PrerequisiteManager.Instance.Prerequisites.Clear();
+            }
+            return seen;
         }
 
         [Fact]
@@ -176,6 +201,11 @@ namespace SharpSetup.Tests
             var stream = new MemoryStream(data) { Position = 7 };
             using (var seeker = new StreamSeeker(stream, separator, pattern))
                 Assert.Equal(2500, seeker.Offset);
+            Assert.Equal(7, stream.Position);
+
+            // Without the separator nothing is found.
+            using (var seeker = new StreamSeeker(stream, new byte[] { 5, 5 }, pattern))
+                Assert.Equal(-1, seeker.Offset);
             Assert.Equal(7, stream.Position);
         }
     }

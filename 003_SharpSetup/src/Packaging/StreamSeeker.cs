@@ -47,6 +47,12 @@ namespace SharpSetup.Packaging
                 total += BUFFER_SIZE - separator.Length;
             }
 
+            if (Offset < 0)
+            {
+                stream.Seek(position, SeekOrigin.Begin);
+                return;
+            }
+
             stream.Seek(Offset, SeekOrigin.Begin);
 
             // search for OffsetPattern that follows the separator

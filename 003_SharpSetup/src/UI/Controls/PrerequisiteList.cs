@@ -119,9 +119,12 @@ namespace SharpSetup.UI.Controls
 			int i = 0;
 			foreach (var titem in CheckItems)
 			{
-				rows[i].Status = PrerequisiteList.statusToImage(PCS.InProgress);
-				rows[i].StatusLink = PrerequisiteList.statusToString(PCS.InProgress);
-				rows.ResetItem(i);
+				this.Invoke((MethodInvoker)delegate
+				{
+					rows[i].Status = PrerequisiteList.statusToImage(PCS.InProgress);
+					rows[i].StatusLink = PrerequisiteList.statusToString(PCS.InProgress);
+					rows.ResetItem(i);
+				});
 				Application.DoEvents();
 				Thread.Sleep(100);
 
@@ -137,10 +140,13 @@ namespace SharpSetup.UI.Controls
 				else if (args.Status == PCS.Warning && overall != PCS.Error)
 					overall = PCS.Warning;
 
-				rows[i].Status = PrerequisiteList.statusToImage(args.Status);
-				rows[i].StatusLink = statusToString(args.Status);
-				rows[i].Message = args.Message;
-				rows.ResetItem(i);
+				this.Invoke((MethodInvoker)delegate
+				{
+					rows[i].Status = PrerequisiteList.statusToImage(args.Status);
+					rows[i].StatusLink = statusToString(args.Status);
+					rows[i].Message = args.Message;
+					rows.ResetItem(i);
+				});
 				Application.DoEvents();
 
 				i++;
@@ -148,22 +154,36 @@ namespace SharpSetup.UI.Controls
 
 			foreach (var rprereq in PrerequisiteManager.Instance.Prerequisites)
 			{
-				rows[i].Status = PrerequisiteList.statusToImage(PCS.InProgress);
-				rows[i].StatusLink = PrerequisiteList.statusToString(PCS.InProgress);
-				rows.ResetItem(i);
+				this.Invoke((MethodInvoker)delegate
+				{
+					rows[i].Status = PrerequisiteList.statusToImage(PCS.InProgress);
+					rows[i].StatusLink = PrerequisiteList.statusToString(PCS.InProgress);
+					rows.ResetItem(i);
+				});
 				Application.DoEvents();
 				Thread.Sleep(100);
 
-				PrerequisiteStatus status = rprereq.Status;
+				PrerequisiteStatus status;
+				try
+				{
+					status = rprereq.Status;
+				}
+				catch (Exception e)
+				{
+					status = new PrerequisiteStatus() { Type = PrerequisiteStatusType.CannotBeInstalled, Description = e.Message };
+				}
 				if (PrerequisiteList.toStatus(status.Type) == PCS.Error)
 					overall = PCS.Error;
 				else if (PrerequisiteList.toStatus(status.Type) == PCS.Warning && overall != PCS.Error)
 					overall = PCS.Warning;
 
-				rows[i].Status = PrerequisiteList.statusToImage(toStatus(status.Type));
-				rows[i].StatusLink = statusToString(toStatus(status.Type));
-				rows[i].Message = status.Description;
-				rows.ResetItem(i);
+				this.Invoke((MethodInvoker)delegate
+				{
+					rows[i].Status = PrerequisiteList.statusToImage(toStatus(status.Type));
+					rows[i].StatusLink = statusToString(toStatus(status.Type));
+					rows[i].Message = status.Description;
+					rows.ResetItem(i);
+				});
 				Application.DoEvents();
 				i++;
 			}
