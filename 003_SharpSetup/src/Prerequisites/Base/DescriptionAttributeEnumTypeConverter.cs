@@ -57,7 +57,7 @@ namespace SharpSetup.Prerequisites.Base
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
         {
             setup();
-            return destinationType == typeof(T);
+            return destinationType == typeof(string);
         }
 
         /// <summary>

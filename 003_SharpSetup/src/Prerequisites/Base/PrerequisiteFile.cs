@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Xml;
 using SharpSetup.Prerequisites.Providers;
 
@@ -79,7 +80,7 @@ namespace SharpSetup.Prerequisites.Base
         {
             var nm = new XmlNamespaceManager(fileNode.OwnerDocument.NameTable);
             nm.AddNamespace("prereq", "http://sharpsetup.eu/schemas/prerequisite/2011");
-            foreach (XmlNode providerNode in fileNode.SelectNodes("prereq:provider[@executeOn='build']", nm))
+            foreach (XmlNode providerNode in fileNode.SelectNodes("prereq:provider[@executeOn='build']", nm).Cast<XmlNode>().ToList())
                 providerNode.ParentNode.RemoveChild(providerNode);
         }
     }
