@@ -116,10 +116,11 @@ namespace SharpSetup.Prerequisites.Standard
 		private WindowsType getCurrentType()
 		{
 			ManagementScope ms = new ManagementScope("\\\\.\\root\\cimv2");
-			var mo = new ManagementObject(ms, new ManagementPath("Win32_OperatingSystem=@"), new ObjectGetOptions());
 			// ProductType 1 is a workstation, 2 a domain controller and 3 a server; 2 and 3 count
 			// as server.
-			uint type = (uint)mo.GetPropertyValue("ProductType");
+			uint type;
+			using (var mo = new ManagementObject(ms, new ManagementPath("Win32_OperatingSystem=@"), new ObjectGetOptions()))
+				type = (uint)mo.GetPropertyValue("ProductType");
 			
 			switch (type) {
 				case 1:
@@ -205,10 +206,10 @@ namespace SharpSetup.Prerequisites.Standard
 				return null;
 			}
 			
-			// The running system's service pack is compared with the chosen release's service
-			// pack. For example, on 6.0 SP1 with Vista SP2 chosen, 6.0.1 < 6.0.2 and Vista SP2 is
-			// returned.
-			if (required >= new Version(cuttedRequired.Major, cuttedRequired.Minor, requiredVersion.ServicePack)) {
+			// The running system's version and service pack are compared with the chosen release's.
+			// For example, on 6.0 SP1 with Vista SP2 chosen, 6.0.1 < 6.0.2 and Vista SP2 is
+			// returned; on 6.0 SP0 with XP SP3 chosen, 6.0.0 >= 5.1.3 and the check passes.
+			if (required >= requiredVersion.Version) {
 				return null;
 			}
 			return requiredVersion;
