@@ -32,11 +32,11 @@ namespace SharpSetup.Prerequisites.Standard
 		/// enum's integer value.
 		/// </summary>
 		public static bool operator <(VersionSpecification vs1, VersionSpecification vs2) {
-			return ((int)vs1.Release < (int)vs2.Release || ((vs1.Release == vs2.Release) && (vs1.ServicePack < vs2.ServicePack)));
+			return (vs1.Release < vs2.Release || ((vs1.Release == vs2.Release) && (vs1.ServicePack < vs2.ServicePack)));
 		}
 		
 		public static bool operator >(VersionSpecification vs1, VersionSpecification vs2) {
-			return ((int)vs1.Release > (int)vs2.Release || ((vs1.Release == vs2.Release) && (vs1.ServicePack > vs2.ServicePack)));
+			return (vs1.Release > vs2.Release || ((vs1.Release == vs2.Release) && (vs1.ServicePack > vs2.ServicePack)));
 		}
 		
 		public override string ToString() {

@@ -139,14 +139,14 @@ namespace SharpSetup.Prerequisites.Standard
 		private VersionSpecification getLowestVersion()
 		{
 			// The start value is Windows 7 SP255, so any listed spec below that replaces it.
-			VersionSpecification _lowestVersion = new VersionSpecification() { Release = WindowsRelease.Windows7, ServicePack = 255 };
+			VersionSpecification lowestVersion = new VersionSpecification() { Release = WindowsRelease.Windows7, ServicePack = 255 };
 			
 			foreach (VersionSpecification spec in Versions) {
-				if (spec < _lowestVersion) {
-					_lowestVersion = spec;
+				if (spec < lowestVersion) {
+					lowestVersion = spec;
 				}
 			}
-			return _lowestVersion;
+			return lowestVersion;
 		}
 		
 		/// <summary>
@@ -156,14 +156,14 @@ namespace SharpSetup.Prerequisites.Standard
 		{
 			// The start value is Windows2000 SP0, so with no larger spec listed, that value is
 			// returned.
-			VersionSpecification _highestVersion = new VersionSpecification() { Release = WindowsRelease.Windows2000, ServicePack = 0 };
+			VersionSpecification highestVersion = new VersionSpecification() { Release = WindowsRelease.Windows2000, ServicePack = 0 };
 			
 			foreach (VersionSpecification spec in Versions) {
-				if (spec > _highestVersion) {
-					_highestVersion = spec;
+				if (spec > highestVersion) {
+					highestVersion = spec;
 				}
 			}
-			return _highestVersion;
+			return highestVersion;
 		}
 		
 		/// <summary>
@@ -180,36 +180,36 @@ namespace SharpSetup.Prerequisites.Standard
 			// it, because the comparison is strict.
 			VersionSpecification requiredVersion = new VersionSpecification() { Release = WindowsRelease.Windows2000, ServicePack = 0 };
 			
-			Version cuttedRequired = new Version(Environment.OSVersion.Version.Major, Environment.OSVersion.Version.Minor);
-			// MajorRevision of the OS version carries the service pack number here, so required is
+			Version currentMajorMinor = new Version(Environment.OSVersion.Version.Major, Environment.OSVersion.Version.Minor);
+			// MajorRevision of the OS version carries the service pack number here, so current is
 			// major.minor.servicepack, matching the Version shape of VersionSpecification.
-			Version required = new Version(Environment.OSVersion.Version.Major, Environment.OSVersion.Version.Minor, (int)Environment.OSVersion.Version.MajorRevision);
+			Version current = new Version(Environment.OSVersion.Version.Major, Environment.OSVersion.Version.Minor, Environment.OSVersion.Version.MajorRevision);
 			
 			foreach (VersionSpecification spec in Versions) {
 				// Only major.minor of each spec is compared, so the pick is the highest listed
 				// release not newer than the running system. For example, on 6.0 with XP and
 				// Windows 7 listed, XP is chosen.
 				Version sv = new Version(spec.Version.Major, spec.Version.Minor);
-				if (sv > requiredVersion.Version && sv <= cuttedRequired) {
+				if (sv > requiredVersion.Version && sv <= currentMajorMinor) {
 					requiredVersion = spec;
 				}
 			}
 			
 			// A system older than every listed release is reported against the lowest listed one,
 			// not the matched one.
-			if (required < getLowestVersion().Version) {
+			if (current < getLowestVersion().Version) {
 				return getLowestVersion();
 			}
 			// Any system newer than the highest listed release passes, even with no service pack
 			// installed.
-			if (required > getHighestVersion().Version) {
+			if (current > getHighestVersion().Version) {
 				return null;
 			}
 			
 			// The running system's version and service pack are compared with the chosen release's.
 			// For example, on 6.0 SP1 with Vista SP2 chosen, 6.0.1 < 6.0.2 and Vista SP2 is
 			// returned; on 6.0 SP0 with XP SP3 chosen, 6.0.0 >= 5.1.3 and the check passes.
-			if (required >= requiredVersion.Version) {
+			if (current >= requiredVersion.Version) {
 				return null;
 			}
 			return requiredVersion;
@@ -275,7 +275,7 @@ namespace SharpSetup.Prerequisites.Standard
 				// Add throws when the key is already present, so the release names must not be set
 				// in the base dictionary.
 				foreach (KeyValuePair<WindowsRelease, string> e in productNames) {
-					d.Add ("win_" + e.Key.ToString(), e.Value.ToString());
+					d.Add ("win_" + e.Key.ToString(), e.Value);
 				}
 				
 				return d;
