@@ -85,15 +85,15 @@ namespace DokanPrerequisite
 
 			get
 			{
-                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), @"Dokan\DokanLibrary\dokanctl.exe");
-                bool exists = File.Exists(folder);
+                string dokanctl = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), @"Dokan\DokanLibrary\dokanctl.exe");
+                bool exists = File.Exists(dokanctl);
                 bool compatible = false;
 
                 if(exists)
                 {
                     ProcessStartInfo info = new ProcessStartInfo();
 
-                    info.FileName = folder;
+                    info.FileName = dokanctl;
                     info.Arguments = "/v";
                     info.UseShellExecute = false;
                     info.RedirectStandardError = true;

@@ -231,16 +231,16 @@ namespace SharpSetup.Prerequisites.Standard
                 int progress = -1;
                 if (!String.IsNullOrEmpty(mapString))
                 {
-                    IronSpigotMmio wm = (IronSpigotMmio)Marshal.PtrToStructure(mapPtr, typeof(IronSpigotMmio));
+                    IronSpigotMmio mmio = (IronSpigotMmio)Marshal.PtrToStructure(mapPtr, typeof(IronSpigotMmio));
                     // Both fields run 0 to 255 and are scaled to parts per million, with download
                     // weighted 10% and install 90%. Example: download 255 and install 128 give
                     // 10000*10 + 5019*90 = 551710.
-                    progress = (wm.downloadProgress * 10 * 1000 / 255) * ratio + (wm.installProgress * 10 * 1000 / 255) * (100 - ratio);
+                    progress = (mmio.downloadProgress * 10 * 1000 / 255) * ratio + (mmio.installProgress * 10 * 1000 / 255) * (100 - ratio);
 
                     // Exactly one million is reported only when both phases say they are finished.
                     // Integer rounding can reach the top earlier, so it is held one below until
                     // then.
-                    if (wm.DownloadFinished && wm.InstallFinished)
+                    if (mmio.DownloadFinished && mmio.InstallFinished)
                     {
                         progress = 1000 * 1000;
                     }
@@ -258,11 +258,11 @@ namespace SharpSetup.Prerequisites.Standard
             {
                 if (!String.IsNullOrEmpty(mapString))
                 {
-                    IronSpigotMmio wm = (IronSpigotMmio)Marshal.PtrToStructure(mapPtr, typeof(IronSpigotMmio));
+                    IronSpigotMmio mmio = (IronSpigotMmio)Marshal.PtrToStructure(mapPtr, typeof(IronSpigotMmio));
                     // For 4.0 the abort flags are written into the shared block so the
                     // bootstrapper stops itself. The other packages can only be killed.
-                    wm.Abort = true;
-                    Marshal.StructureToPtr(wm, mapPtr, false);
+                    mmio.Abort = true;
+                    Marshal.StructureToPtr(mmio, mapPtr, false);
                 }
                 else
                 {
@@ -344,8 +344,7 @@ namespace SharpSetup.Prerequisites.Standard
             }
 
             string output = null;
-            IEnumerable<FileDescriptor> descs = this.configuration.Files[fileId].Retrieve();
-            foreach (FileDescriptor desc in descs)
+            foreach (FileDescriptor desc in this.configuration.Files[fileId].Retrieve())
             {
                 if (string.IsNullOrEmpty(desc.LogicalName))
                 {

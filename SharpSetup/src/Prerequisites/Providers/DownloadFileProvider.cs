@@ -52,9 +52,9 @@ namespace SharpSetup.Prerequisites.Providers
                         locations.Add(loc.Location);
             }
 
-            foreach (string l in locations)
+            foreach (string location in locations)
             {
-                string path = RetrieveFile(file.Name, l, "");
+                string path = RetrieveFile(file.Name, location, "");
                 if (!string.IsNullOrEmpty(path))
                 {
                     return new FileDescriptor() { LocalPath = path, LogicalName = this.logicalFileName };
@@ -166,7 +166,7 @@ namespace SharpSetup.Prerequisites.Providers
         void wc_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
             if (e.TotalBytesToReceive > 0)
-                PrerequisiteManager.Instance.ReportProgress(this, currentFileId, (int)((long)e.BytesReceived * 1000000 / e.TotalBytesToReceive));
+                PrerequisiteManager.Instance.ReportProgress(this, currentFileId, (int)(e.BytesReceived * 1000000 / e.TotalBytesToReceive));
             else
                 PrerequisiteManager.Instance.ReportProgress(this, currentFileId, -1);
         }

@@ -152,7 +152,7 @@ namespace SharpSetup.UI.Controls
 				i++;
 			}
 
-			foreach (var rprereq in PrerequisiteManager.Instance.Prerequisites)
+			foreach (var prereq in PrerequisiteManager.Instance.Prerequisites)
 			{
 				this.Invoke((MethodInvoker)delegate
 				{
@@ -166,7 +166,7 @@ namespace SharpSetup.UI.Controls
 				PrerequisiteStatus status;
 				try
 				{
-					status = rprereq.Status;
+					status = prereq.Status;
 				}
 				catch (Exception e)
 				{
@@ -335,18 +335,18 @@ namespace SharpSetup.UI.Controls
 				desc = string.Format(CultureInfo.CurrentCulture,
 					Resources.PL_CheckInProgress, rows[e.RowIndex].Title);
 
-			MessageBoxIcon mic = MessageBoxIcon.None;
+			MessageBoxIcon icon = MessageBoxIcon.None;
 			if (rows[e.RowIndex].StatusLink == Resources.PL_Error)
-				mic = MessageBoxIcon.Hand;
+				icon = MessageBoxIcon.Hand;
 			else if (rows[e.RowIndex].StatusLink == Resources.PL_InProgress)
-				mic = MessageBoxIcon.Question;
+				icon = MessageBoxIcon.Question;
 			else if (rows[e.RowIndex].StatusLink == Resources.PL_Warning)
-				mic = MessageBoxIcon.Exclamation;
+				icon = MessageBoxIcon.Exclamation;
 			else if (rows[e.RowIndex].StatusLink == Resources.PL_Ok)
-				mic = MessageBoxIcon.Asterisk;
+				icon = MessageBoxIcon.Asterisk;
 
 			MessageBoxHelper.Show(this, desc, rows[e.RowIndex].StatusLink,
-				MessageBoxButtons.OK, mic, MessageBoxDefaultButton.Button1);
+				MessageBoxButtons.OK, icon, MessageBoxDefaultButton.Button1);
 		}
 	}
 }
